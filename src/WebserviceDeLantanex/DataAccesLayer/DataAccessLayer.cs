@@ -90,6 +90,7 @@ namespace WebserviceDeLantanex
             {
                 if (sqltrans != null)
                     sqltrans.Rollback();
+                Finish_StoredProcedureCall();
                 throw ex;
             }
             try
@@ -132,6 +133,7 @@ namespace WebserviceDeLantanex
             catch (SqlException ex)
             {
                 sqltrans.Rollback();
+                Finish_StoredProcedureCall();
                 throw ex;
             }
             Finish_StoredProcedureCall();
@@ -158,6 +160,7 @@ namespace WebserviceDeLantanex
                 if (sqltrans != null)
                     sqltrans.Rollback();
                 data = null;
+                Finish_StoredProcedureCall();
                 throw;
             }
             try
@@ -197,6 +200,8 @@ namespace WebserviceDeLantanex
             {
                 if (sqltrans != null)
                     sqltrans.Rollback();
+                Finish_StoredProcedureCall();
+                throw;
             }
             try
             {
@@ -236,6 +241,7 @@ namespace WebserviceDeLantanex
             catch (SqlException ex)
             {
                 sqltrans.Rollback();
+                Finish_StoredProcedureCall();
                 throw;
             }
             Finish_StoredProcedureCall();
@@ -265,6 +271,7 @@ namespace WebserviceDeLantanex
                 if (sqltrans != null)
                     sqltrans.Rollback();
                 data = null;
+                Finish_StoredProcedureCall();
                 throw;
             }
             try
@@ -302,6 +309,7 @@ namespace WebserviceDeLantanex
             catch (SqlException ex)
             {
                 sqltrans.Rollback();
+                Finish_StoredProcedureCall();
                 throw ex;
             }
             Finish_StoredProcedureCall();
