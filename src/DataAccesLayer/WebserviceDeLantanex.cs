@@ -24,7 +24,7 @@ namespace WebserviceDeLantanex
         #endregion
 
         /// <summary>
-        /// class patience, maakt het gebruik mogelijk van de framework zelf
+        /// Class constructor, maakt het gebruik mogelijk van de framework zelf
         /// </summary>
         public WebserviceDeLantanex()
         {
